@@ -72,6 +72,10 @@ namespace InstallerUtility
                 logFile.WriteToFile("LaunchProcess", ex.Message);
                 return false;
             }
+            finally
+            {
+                proc.Dispose();
+            }
             return true;
         }
 
@@ -101,6 +105,8 @@ namespace InstallerUtility
                     if (processName.ToLower().CompareTo(this.processName) == 0)
                     {
                         p.Kill();
+                        // Kill returns before the process ends; wait so its files are released.
+                        p.WaitForExit();
 
                         count++;
                         isFindProcess = 1;
