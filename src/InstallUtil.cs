@@ -46,7 +46,7 @@ namespace InstallerUtility
         #endregion
 
         // private members
-        private string[] KBD_REGSV32_FILES = { @"C:\IXVEVO\KBD\MSIKBDIF.DLL",    
+        private string[] KBD_REGSVR32_FILES = { @"C:\IXVEVO\KBD\MSIKBDIF.DLL",    
                                                @"C:\IXVEVO\KBD\REDIRECT.OCX",    
                                                @"C:\IXVEVO\KBD\KEYROUTE.OCX"};
         private string[] KBD_REGEDIT_FILES = { @"C:\IXVEVO\KBD\UNKBD.REG"};
@@ -132,7 +132,7 @@ namespace InstallerUtility
             //
             // uninstall 
             //
-            KbdFiles(KBD_REGSV32_FILES, WINDOWS_REGSVR32, UNREGSVR32_PARAM);
+            KbdFiles(KBD_REGSVR32_FILES, WINDOWS_REGSVR32, UNREGSVR32_PARAM);
             // Components are unregistered before the directory is removed, while the files still
             // exist.
             KbdFiles(KBD_REGEDIT_FILES, WINDOWS_REGEDIT, UNREGEDIT_PARAM);
